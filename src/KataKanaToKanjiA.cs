@@ -490,14 +490,14 @@ namespace KanaToKanjiA
       {
         lines.Add(reader.ReadLine());
         // Progress goes up by one for each 1000 lines read, counting the first line. It is reset
-        // to 0 once it passes 100, so a report can be 101 for one line.
+        // to 0 once it reaches 100, so no report passes 100.
         if (lineCount % 1000 == 0)
         {
           progress++;
         }
         lineCount++;
         worker.ReportProgress(progress);
-        if (progress > 100)
+        if (progress > 99)
         {
           progress = 0;
         }
