@@ -196,8 +196,8 @@ namespace KanaToKanjiA
       // The file is overwritten completely. Controls are written first in collection order,
       // followed by the three four-field font and colour lines that readPropertyInfo tells apart
       // by field count.
-      FileStream fs = new FileStream(propPath, FileMode.Create, FileAccess.Write);
-      StreamWriter writer = new StreamWriter(fs, Encoding.UTF8);
+      using FileStream fs = new FileStream(propPath, FileMode.Create, FileAccess.Write);
+      using StreamWriter writer = new StreamWriter(fs, Encoding.UTF8);
       string nl = "\r\n";
       string line;
       for (int idx = 0; idx < tbpg.Controls.Count; idx++)
@@ -276,10 +276,10 @@ namespace KanaToKanjiA
 
     public void saveText(string text, string fname, string encodStr)
     {
-      FileStream fs = new FileStream(fname, FileMode.Create, FileAccess.Write);
+      using FileStream fs = new FileStream(fname, FileMode.Create, FileAccess.Write);
       // The encoding name must be one that Encoding.GetEncoding accepts. An empty or null text
       // still creates an empty file.
-      StreamWriter writer = new StreamWriter(fs, Encoding.GetEncoding(encodStr));
+      using StreamWriter writer = new StreamWriter(fs, Encoding.GetEncoding(encodStr));
       if (text != null && text.Length > 0)
       {
         writer.Write(text);
@@ -482,7 +482,7 @@ namespace KanaToKanjiA
 
     public string[] getLines2(string fname, string encodStr)
     {
-      StreamReader reader = new StreamReader(fname, Encoding.GetEncoding(encodStr));
+      using StreamReader reader = new StreamReader(fname, Encoding.GetEncoding(encodStr));
       List<string> lines = new List<string>();
       int lineCount = 0;
       int progress = 0;
