@@ -74,12 +74,12 @@ namespace KanaToKanjiA
         }
         else
         {
-          setColorFontToBoxAndTree(words, tbox);
+          setColorFontToBox(words, tbox);
         }
       }
     }
 
-    private void setColorFontToBoxAndTree(string[] words, TextBox tbox)
+    private void setColorFontToBox(string[] words, TextBox tbox)
     {
       if (words[0].Equals("Font"))
       {
@@ -236,7 +236,7 @@ namespace KanaToKanjiA
         }
       }
       Font font = tbox.Font;
-      // Font.Style is written by its enum name, for example "Bold", which setColorFontToBoxAndTree
+      // Font.Style is written by its enum name, for example "Bold", which setColorFontToBox
       // compares against.
       string fontLine = "Font\t" + font.Name + "\t" + font.Size + "\t" + font.Style;
       writer.Write(fontLine + nl);
@@ -365,7 +365,7 @@ namespace KanaToKanjiA
       return kana;
     }
 
-    public void convertKataToKaji()
+    public void convertKataToKanji()
     {
       int count = 0;
       foreach (string sentence in bunList)

@@ -183,7 +183,7 @@ namespace KanaToKanjiA
     {
       textOpe.setDoWorkEventArgs(e);
       textOpe.readDicAndDoc(dicList, docList);
-      textOpe.convertKataToKaji();
+      textOpe.convertKataToKanji();
     }
 
     private void workerProgressChanged(object sender, ProgressChangedEventArgs e)

@@ -103,7 +103,7 @@ namespace KanaToKanjiA
       form.textOpe.setDisplayStyle(2);
       form.textOpe.readDicAndDoc(new List<string[]> { new string[] { "nodic.txt", "utf-8" } },
         new List<string[]> { new string[] { "doc.txt", "shift_jis" } });
-      form.textOpe.convertKataToKaji();
+      form.textOpe.convertKataToKanji();
       Assert.Equal("nodic.txt\r\n", form.errMsgSB.ToString());
       Assert.Equal("漢字とカタカナとひらがな。\r\n\r\nカタカナテストとメモリ・カード。\r\n",
         form.textOpe.getGlbBuffer().ToString());
