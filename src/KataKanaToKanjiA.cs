@@ -288,7 +288,7 @@ namespace KanaToKanjiA
       fs.Close();
     }
 
-    private int parse1(char c, int i, int len)
+    private int classifyChar(char c, int i, int len)
     {
       // Katakana letters from small A through VU, plus the long vowel mark, count as part of a
       // katakana run. The middle dot and the iteration marks fall outside this range and go to the
@@ -300,7 +300,7 @@ namespace KanaToKanjiA
       return 2;
     }
 
-    private int parse2(char c, StringBuilder kSB, StringBuilder nkSB)
+    private int parseNonKata(char c, StringBuilder kSB, StringBuilder nkSB)
     {
       // A katakana run ends when the first non-katakana character arrives. It is flushed through
       // the dictionary before that character is buffered, so the output keeps the input order.
@@ -313,7 +313,7 @@ namespace KanaToKanjiA
       return 1;
     }
 
-    private int parse3(char c, StringBuilder kSB, StringBuilder nkSB)
+    private int parseKata(char c, StringBuilder kSB, StringBuilder nkSB)
     {
       // A pending non-katakana run is written out unchanged before the katakana run starts, so the
       // output keeps the input order.
@@ -411,14 +411,14 @@ namespace KanaToKanjiA
           switch (state)
           {
             case 1:
-              state = parse1(ch, pos, chars.Length);
+              state = classifyChar(ch, pos, chars.Length);
               break;
             case 2:
-              state = parse2(ch, kataSB, nonKataSB);
+              state = parseNonKata(ch, kataSB, nonKataSB);
               pos++;
               break;
             case 3:
-              state = parse3(ch, kataSB, nonKataSB);
+              state = parseKata(ch, kataSB, nonKataSB);
               pos++;
               break;
           }
@@ -465,7 +465,7 @@ namespace KanaToKanjiA
           mform.setErrorMessage(path + "\r\n");
           return;
         }
-        string[] lines = getLines2(path, encodStr);
+        string[] lines = getLines(path, encodStr);
         foreach (string line in lines)
         {
           if (type == 0)
@@ -480,7 +480,7 @@ namespace KanaToKanjiA
       }
     }
 
-    public string[] getLines2(string fname, string encodStr)
+    public string[] getLines(string fname, string encodStr)
     {
       using StreamReader reader = new StreamReader(fname, Encoding.GetEncoding(encodStr));
       List<string> lines = new List<string>();

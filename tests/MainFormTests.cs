@@ -117,7 +117,7 @@ namespace KanaToKanjiA
       MainForm form = new MainForm();
       int max = 0;
       form.worker.ProgressChanged += (s, e) => max = Math.Max(max, e.ProgressPercentage);
-      Assert.Equal(100001, form.textOpe.getLines2("long.txt", "utf-8").Length);
+      Assert.Equal(100001, form.textOpe.getLines("long.txt", "utf-8").Length);
       Assert.Equal(100, max);
       form.Dispose();
     }
