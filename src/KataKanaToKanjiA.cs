@@ -128,7 +128,7 @@ namespace KanaToKanjiA
         string typeName = ctrl.GetType().ToString();
         if (typeName.Equals("System.Windows.Forms.GroupBox"))
         {
-          Control.ControlCollection children = ((GroupBox)ctrl).Controls;
+          Control.ControlCollection children = ctrl.Controls;
           for (int n = 0; n < children.Count; n++)
           {
             // Every child of a GroupBox is cast to RadioButton, so these group boxes must hold
@@ -206,7 +206,7 @@ namespace KanaToKanjiA
         string typeName = ctrl.GetType().ToString();
         if (typeName.Equals("System.Windows.Forms.GroupBox"))
         {
-          Control.ControlCollection children = ((GroupBox)ctrl).Controls;
+          Control.ControlCollection children = ctrl.Controls;
           for (int n = 0; n < children.Count; n++)
           {
             RadioButton radio = (RadioButton)children[n];
@@ -226,7 +226,7 @@ namespace KanaToKanjiA
         }
         if (typeName.Equals("System.Windows.Forms.TextBox"))
         {
-          line = ctrl.Name + "\t" + ((TextBox)ctrl).Text;
+          line = ctrl.Name + "\t" + ctrl.Text;
           writer.Write(line + nl);
         }
         if (typeName.Equals("System.Windows.Forms.ComboBox"))
@@ -372,7 +372,7 @@ namespace KanaToKanjiA
       {
         // Progress is measured before the sentence is processed. With 4 sentences it reports 0,
         // 25, 50 and 75, and never reaches 100 inside this loop.
-        int percent = (int)((float)count / (float)bunList.Count * 100f);
+        int percent = (int)((float)count / bunList.Count * 100f);
         worker.ReportProgress(percent);
         count++;
         // Style 2 outputs only the converted text. Style 0 puts the original above the converted
