@@ -46,7 +46,7 @@ namespace KanaToKanjiA
       textPage.Controls.Add(resultBox);
       string[] names = { "dic", "doc", "out" };
       string[] labels = { "辞書ファイル", "文書ファイル", "出力ファイル" };
-      for (int i = 0; i < 3; i++)
+      for (int i = 0; i < pathBoxes.Length; i++)
       {
         place(new Label(), settingPage, labels[i], 10, 18 + 30 * i, 90);
         pathBoxes[i] = place(new TextBox(), settingPage, "", 100, 15 + 30 * i, 360);
@@ -60,7 +60,7 @@ namespace KanaToKanjiA
       GroupBox styleGroup = place(new GroupBox(), settingPage, "表示形式", 10, 110, 300);
       styleGroup.Height = 100;
       string[] styles = { "原文と変換文を上下に", "原文と変換文を左右に", "変換文のみ" };
-      for (int i = 0; i < 3; i++)
+      for (int i = 0; i < styleRadios.Length; i++)
       {
         styleRadios[i] = place(new RadioButton(), styleGroup, styles[i], 10, 20 + 25 * i, 250);
         styleRadios[i].Name = "styleRadio" + i;
@@ -167,7 +167,7 @@ namespace KanaToKanjiA
       }
       dicList = new List<string[]> { new string[] { pathBoxes[0].Text, encCombos[0].Text } };
       docList = new List<string[]> { new string[] { pathBoxes[1].Text, encCombos[1].Text } };
-      for (int i = 0; i < 3; i++)
+      for (int i = 0; i < styleRadios.Length; i++)
       {
         if (styleRadios[i].Checked)
         {
